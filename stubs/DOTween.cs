@@ -69,6 +69,9 @@ namespace DG.Tweening {
             return tween;
         }
 
+        internal static Tween To(Func<float> getter, Action<float> setter, float endValue, float duration) =>
+            To(getter, setter, (from, t) => Mathf.Lerp(from, endValue, t), duration);
+
         /// <summary>Advances every tween by deltaTime.</summary>
         public static void ManualUpdate(float deltaTime) {
             foreach (Tween tween in _tweens.ToArray())
@@ -83,10 +86,10 @@ namespace DG.Tweening {
             DOTween.To(() => target.position, value => target.position = value, (from, t) => Vector3.Lerp(from, endValue, t), duration);
 
         public static Tween DOMoveY(this Transform target, float endValue, float duration) =>
-            DOTween.To(() => target.position.y, value => target.position.y = value, (from, t) => Mathf.Lerp(from, endValue, t), duration);
+            DOTween.To(() => target.position.y, value => target.position.y = value, endValue, duration);
 
         public static Tween DOMoveZ(this Transform target, float endValue, float duration) =>
-            DOTween.To(() => target.position.z, value => target.position.z = value, (from, t) => Mathf.Lerp(from, endValue, t), duration);
+            DOTween.To(() => target.position.z, value => target.position.z = value, endValue, duration);
 
         public static Tween DORotate(this Transform target, Vector3 endValue, float duration) =>
             DOTween.To(() => target.eulerAngles, value => target.eulerAngles = value, (from, t) => Vector3.Lerp(from, endValue, t), duration);
@@ -95,10 +98,10 @@ namespace DG.Tweening {
             DOTween.To(() => target.color, value => target.color = value, (from, t) => Color.Lerp(from, endValue, t), duration);
 
         public static Tween DOFade(this SpriteRenderer target, float endValue, float duration) =>
-            DOTween.To(() => target.color.a, value => target.color.a = value, (from, t) => Mathf.Lerp(from, endValue, t), duration);
+            DOTween.To(() => target.color.a, value => target.color.a = value, endValue, duration);
 
         /// <summary>Fades a UI Text, an Image or a TextMeshPro.</summary>
         public static Tween DOFade(this Graphic target, float endValue, float duration) =>
-            DOTween.To(() => target.color.a, value => target.color.a = value, (from, t) => Mathf.Lerp(from, endValue, t), duration);
+            DOTween.To(() => target.color.a, value => target.color.a = value, endValue, duration);
     }
 }

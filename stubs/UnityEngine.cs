@@ -50,7 +50,7 @@ namespace UnityEngine {
 
         /// <summary>The components of type T on active objects.</summary>
         public static T[] FindObjectsOfType<T>() where T : Component =>
-            GameObject._all.Where(gameObject => gameObject.activeInHierarchy).Select(gameObject => gameObject.GetComponent<T>()).Where(component => component != null).ToArray();
+            GameObject._all.Where(gameObject => gameObject.activeInHierarchy).SelectMany(gameObject => gameObject._components.OfType<T>()).ToArray();
     }
 
     // Assets are blank placeholders that only have a name.
@@ -62,7 +62,7 @@ namespace UnityEngine {
     public class GameObject : Object {
         internal static readonly List<GameObject> _all = new List<GameObject>();
         internal bool _keptOnLoad;
-        private readonly List<Component> _components = new List<Component>();
+        internal readonly List<Component> _components = new List<Component>();
 
         public Transform transform { get; }
         public bool activeSelf { get; private set; } = true;

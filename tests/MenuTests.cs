@@ -196,31 +196,21 @@ public class MenuTests {
     }
 
     [Fact]
-    public void QualityWrapsBothWays() {
+    public void EveryChoiceWrapsBothWays() {
         QualitySettings.SetQualityLevel(5);
-
         Tap("Options Button", "Graphics Right");
         Assert.Equal(0, QualitySettings.GetQualityLevel());
         Tap("Graphics Left");
         Assert.Equal(5, QualitySettings.GetQualityLevel());
         Assert.Equal("Ultra", Text("GraphicsText/GraphicsLevel").text);
-    }
 
-    [Fact]
-    public void LevelWrapsBothWays() {
-        Tap("Play Button", "PvE Button", "PlayMode Left");
+        Tap("Menu Button", "Play Button", "PvE Button", "PlayMode Left");
         Assert.Equal("Harbour", Text("PlayModeName Text").text);
         Assert.Same(_menu._playModeSprites[2], GameObject.Find("PlayMode Sprite").GetComponent<SpriteRenderer>().sprite);
-
         Tap("PlayMode Right");
         Assert.Equal("Farm", Text("PlayModeName Text").text);
-    }
 
-    [Fact]
-    public void TypesCharactersAndRoundsWrapBothWays() {
-        ToCharacterSelection();
-
-        Tap("Character 1/Character Type Left");
+        Tap("PlayMode Sprite", "Character 1/Character Type Left");
         Assert.Equal("Vikings", Text("Character 1/CharacterType Text").text);
         Assert.Same(_menu._characterMaterials[1], Mesh("Character 1").sharedMaterial);
         Tap("Character 1/Character Type Right", "Character 1/Character Selection Left");
