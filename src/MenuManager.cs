@@ -464,6 +464,8 @@ public class MenuManager : MonoBehaviour {
                             StartCoroutine(HideCharacterForSelection());
                         }
                         else if (hit.collider.name == "Start Game Button") {
+                            // "transition" matches no branch, so no tap acts while the match starts.
+                            _menuName = "transition";
                             StartCoroutine(WaitForGameStart());
                         }
                     }
