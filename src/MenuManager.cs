@@ -132,7 +132,7 @@ public class MenuManager : MonoBehaviour {
             GameObject.Find("MusicBG").GetComponent<AudioSource>().Play();
         }
         else if (GameObject.Find("MusicBG") == null) {
-            GameObject background = new GameObject("MusicBG", typeof(AudioSource)); ;
+            GameObject background = new GameObject("MusicBG", typeof(AudioSource));
             background.GetComponent<AudioSource>().clip = _menuClips[0];
             background.GetComponent<AudioSource>().volume = 0.2f;
             background.GetComponent<AudioSource>().loop = true;
