@@ -330,7 +330,7 @@ public class MenuManager : MonoBehaviour {
 
                             bool isRight = hit.collider.name == "Character Type Right";
                             // The type arrows sit two levels below "Character N", under
-                            // "CharacterType Text", while the character arrows at 364 are direct
+                            // "CharacterType Text", while the Character Selection arrows are direct
                             // children. The parent lookups depend on that hierarchy.
                             bool isPlayer1 = hit.collider.transform.parent.parent.name == "Character 1";
 
